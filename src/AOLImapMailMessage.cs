@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using System.Text.RegularExpressions;
 
@@ -111,7 +112,7 @@ namespace CYDANEX
             }
             // Everything up to and including the first "))" is discarded. That is where a list
             // ends when its last address closes together with the list.
-            msg = msg.Substring(msg.IndexOf("))") + 2);
+            msg = msg.Substring(msg.IndexOf("))", StringComparison.Ordinal) + 2);
             msg = msg.Trim();
         }
         public void ParseMessage(string mes)
@@ -191,11 +192,12 @@ namespace CYDANEX
                     int poz = -2;
                     // poz starts at -2 so that the first search begins at index 0. After five
                     // passes, poz is the index of the fifth CRLF, so the first five lines are
-                    // dropped and the result begins with that CRLF.
+                    // dropped and the result begins with that CRLF. It ends at the next boundary
+                    // line, found by the same marker as the test above.
                     for (int i = 0; i < 5; i++)
-                        poz = m_body.IndexOf("\r\n", poz + 2);
+                        poz = m_body.IndexOf("\r\n", poz + 2, StringComparison.Ordinal);
 
-                    m_body = m_body.Substring(poz, m_body.IndexOf("------------------", poz) - poz);
+                    m_body = m_body.Substring(poz, m_body.IndexOf("--------------", poz, StringComparison.Ordinal) - poz);
                 }
                 // Only a body that begins with "<HTML>", in exactly that case, keeps its line
                 // breaks. Every other body has each CRLF turned into "<br/>" for display.
@@ -283,20 +285,20 @@ namespace CYDANEX
                 // find the last space in the remaining string 
                 // the date-time is everything before the last space 
                 // the timezone is everything after the last space 
-                offset = adate.LastIndexOf(" ");
+                offset = adate.LastIndexOf(' ');
                 // No space, or only a leading one, means there is no separate zone part.
                 if (offset < 1)
                     throw new FormatException("probably not a date");
 
-                // datePart is read by Convert.ToDateTime under the current culture, so which date
-                // layouts are accepted depends on the machine.
+                // datePart is read under the invariant culture, so the English month names that
+                // servers send are accepted whatever the machine's culture.
                 datePart = adate.Substring(0, offset);
                 zonePart = adate.Substring(offset + 1);
 
                 // this will correctly convert the date, time, and timezone to the DateTime type, 
                 // which we then convert to UTC, and return as a DateTime. 
 
-                retVal = Convert.ToDateTime(datePart);
+                retVal = Convert.ToDateTime(datePart, CultureInfo.InvariantCulture);
 
                 // if the day of week is present, then double-check that it matches the date 
                 if (dayOfWeek != String.Empty)

@@ -7,10 +7,13 @@ namespace CYDANEX.Tests
     public class AOLImapMailMessageTests
     {
         const string Desk = "((\"Mail Desk\" NIL \"desk\" \"example.org\"))";
+        const string Multipart = "This is a multi-part message in MIME format.\r\n--------------AB\r\n"
+            + "Content-Type: text/plain\r\nContent-Transfer-Encoding: 7bit\r\n\r\nHello\r\n"
+            + "--------------AB--\r\n";
 
         public AOLImapMailMessageTests()
         {
-            // Dates are read under the current culture, so every test reads them the same way.
+            // Dates are formatted under the current culture, so every test formats them the same way.
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         }
 
@@ -65,11 +68,23 @@ namespace CYDANEX.Tests
             Assert.Equal("Hi", message.body);
         }
 
+        [Fact]
+        public void ParseMessage_ReadsTheSameFieldsUnderAnotherCulture()
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+            AOLImapMailMessage message = Parse(Response("\"Test subject\"", Desk, Multipart));
+
+            Assert.Equal(new DateTime(1996, 7, 17, 9, 44, 25, DateTimeKind.Utc), message.date.ToUniversalTime());
+            Assert.Equal("desk@example.org", message.sender);
+            Assert.Equal("<br/>Hello<br/>", message.body);
+        }
+
         [Theory]
         [InlineData("<HTML>\r\n<p>Hi</p>\r\n</HTML>", "<HTML>\r\n<p>Hi</p>\r\n</HTML>")]
         [InlineData("This is a multi-part message in MIME format.\r\n--------------AB\r\n"
             + "Content-Type: text/plain\r\nContent-Transfer-Encoding: 7bit\r\n\r\nHello\r\n"
             + "------------------AB--\r\n", "<br/>Hello<br/>")]
+        [InlineData(Multipart, "<br/>Hello<br/>")]
         public void ParseMessage_AppliesTheBodyRules(string body, string expected)
         {
             Assert.Equal(expected, Parse(Response("\"Test subject\"", Desk, body)).body);
