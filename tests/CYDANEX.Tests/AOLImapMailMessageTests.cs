@@ -7,9 +7,9 @@ namespace CYDANEX.Tests
     public class AOLImapMailMessageTests
     {
         const string Desk = "((\"Mail Desk\" NIL \"desk\" \"example.org\"))";
-        const string Multipart = "This is a multi-part message in MIME format.\r\n--------------AB\r\n"
-            + "Content-Type: text/plain\r\nContent-Transfer-Encoding: 7bit\r\n\r\nHello\r\n"
-            + "--------------AB--\r\n";
+        const string MultipartHead = "This is a multi-part message in MIME format.\r\n--------------AB\r\n"
+            + "Content-Type: text/plain\r\nContent-Transfer-Encoding: 7bit\r\n\r\nHello\r\n";
+        const string Multipart = MultipartHead + "--------------AB--\r\n";
 
         public AOLImapMailMessageTests()
         {
@@ -81,9 +81,7 @@ namespace CYDANEX.Tests
 
         [Theory]
         [InlineData("<HTML>\r\n<p>Hi</p>\r\n</HTML>", "<HTML>\r\n<p>Hi</p>\r\n</HTML>")]
-        [InlineData("This is a multi-part message in MIME format.\r\n--------------AB\r\n"
-            + "Content-Type: text/plain\r\nContent-Transfer-Encoding: 7bit\r\n\r\nHello\r\n"
-            + "------------------AB--\r\n", "<br/>Hello<br/>")]
+        [InlineData(MultipartHead + "------------------AB--\r\n", "<br/>Hello<br/>")]
         [InlineData(Multipart, "<br/>Hello<br/>")]
         public void ParseMessage_AppliesTheBodyRules(string body, string expected)
         {
