@@ -163,14 +163,14 @@ namespace CYDANEX
                 // shifts.
                 ParseString(ref env);//date
                 m_subject = ParseString(ref env);
-                m_sender = ParseAddressList(ref env);
-                SkipAddressList(ref env);//reply-to-list
+                m_sender = ParseAddressList(ref env);//from
+                SkipAddressList(ref env);//sender
+                SkipAddressList(ref env);//reply-to
                 SkipAddressList(ref env);//to
                 SkipAddressList(ref env);//cc
-                SkipAddressList(ref env);//bbc
-                SkipAddressList(ref env);//in-reply-to
+                SkipAddressList(ref env);//bcc
+                ParseString(ref env);//in-reply-to
                 ParseString(ref env);//message-id
-                ParseString(ref env);//ext-envelope
             }
             // Skips past the next ")" so that ParseBody finds the BODY item at the start.
             env = env.Substring(env.IndexOf(')') + 1);
