@@ -51,13 +51,13 @@ namespace CYDANEX
                     break;
                 case '{':
                     msg = msg.Substring(1);
-                    string lenght = msg.Substring(0, msg.IndexOf('}'));
+                    string countText = msg.Substring(0, msg.IndexOf('}'));
                     msg = msg.Substring(msg.IndexOf('}') + 1);
                     if (msg.StartsWith("\r\n")) msg = msg.Substring(2);
                     // The n characters begin after the CRLF that follows the "}". If the count is
                     // not a number, the result is "" and msg is left just after that CRLF. The
                     // count is clamped to what remains so that Substring cannot overrun.
-                    if (Int32.TryParse(lenght, out length))
+                    if (Int32.TryParse(countText, out length))
                     {
                         if (msg.Length < length) length = msg.Length;
                         s = msg.Substring(0, length);
