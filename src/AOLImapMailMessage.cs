@@ -117,14 +117,13 @@ namespace CYDANEX
         }
         public void ParseMessage(string mes)
         {
-            string message = mes;
-            ParseUIDandEnvelope(ref message);
-            ParseBody(ref message);
+            ParseUIDandEnvelope(ref mes);
+            ParseBody(ref mes);
         }
         public void ParseUIDandEnvelope(ref string env)
         {
             // Without a "(", IndexOf returns -1, so the whole string is kept.
-            env = env.Substring((env.IndexOf('(') + 1));
+            env = env.Substring(env.IndexOf('(') + 1);
           
             if (env.StartsWith("UID"))
             {
@@ -252,7 +251,7 @@ namespace CYDANEX
             string[] dateArray;
             string dayOfWeek;
             int offset;
-            string datePart, timePart, zonePart, hourPart, minutePart;
+            string datePart, zonePart, hourPart, minutePart;
             string originalDate = adate;
 
             // This initial value is never returned, because every failure below is rethrown.
